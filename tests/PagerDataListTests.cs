@@ -79,7 +79,7 @@ namespace Fennoto.WebControls.Tests
 		{
 			PagerDataList list = NewList(5, 2);
 			string html = Bind(list, 23, 2);
-			Assert.Matches(@"^\[11\] \[12\] \[13\] \[14\] \[15\] ", Tokens(html) + " ");
+			Assert.StartsWith("[11] [12] [13] [14] [15] ", Tokens(html));
 			Assert.DoesNotContain("[10]", html);
 			Assert.DoesNotContain("[16]", html);
 			Assert.Equal(5, list.PageCount);
