@@ -18,6 +18,7 @@ namespace Fennoto.WebControls
 	{
 		//添加换页事件
 		private EventHandler PageIndexChangedHandler;
+		private TableItemStyle pagerStyle;
 
 		//添加属性
 		[
@@ -327,19 +328,49 @@ namespace Fennoto.WebControls
 		{
 			get
 			{
-				Object result=this.ViewState["PagerStyle"];
-				if(result==null)
+				if(pagerStyle==null)
 				{
-					// Stored before returning, so changes made to the returned style stay in the
-					// stored object.
-					this.ViewState["PagerStyle"] = new TableItemStyle();
-					result=this.ViewState["PagerStyle"];
+					// A style object cannot be serialized into ViewState, so it is kept in a field
+					// and its own state is saved and loaded with the control's state below.
+					pagerStyle=new TableItemStyle();
+					if(this.IsTrackingViewState)
+					{
+						((IStateManager)pagerStyle).TrackViewState();
+					}
 				}
-				return (TableItemStyle)result;
+				return pagerStyle;
 			}
 			set
 			{
-				this.ViewState["PagerStyle"] = value;
+				// The values are copied into a new tracked style, so they are saved with the state.
+				pagerStyle=null;
+				PagerStyle.CopyFrom(value);
+			}
+		}
+
+		protected override void TrackViewState()
+		{
+			base.TrackViewState();
+			if(pagerStyle!=null)
+			{
+				((IStateManager)pagerStyle).TrackViewState();
+			}
+		}
+
+		protected override object SaveViewState()
+		{
+			object baseState=base.SaveViewState();
+			object styleState=(pagerStyle==null) ? null : ((IStateManager)pagerStyle).SaveViewState();
+			return (baseState==null && styleState==null) ? null : new Pair(baseState, styleState);
+		}
+
+		protected override void LoadViewState(object savedState)
+		{
+			Pair state=(Pair)savedState;
+			base.LoadViewState((state==null) ? null : state.First);
+			if(state!=null && state.Second!=null)
+			{
+				((IStateManager)PagerStyle).LoadViewState(state.Second);
 			}
 		}
 
@@ -480,9 +511,13 @@ namespace Fennoto.WebControls
 			//执行事件
 			if(eventArgument != null && eventArgument != "")
 			{
-				// Throws on any non-numeric argument. No range check is made here; the page count
-				// is applied by PagedDataSource when DataSource is next set.
+				// Throws on any non-numeric argument. Page numbers outside the pages of the last
+				// binding are ignored.
 				int par = Int32.Parse(eventArgument);
+				if(par < 1 || par > PageCount)
+				{
+					return;
+				}
 				// Postback arguments are 1-based page numbers, so the stored 0-based index is one
 				// less. Setting it also recomputes CurrentPageButtonGroupIndex, so the number
 				// group shown next follows the chosen page.

@@ -24,6 +24,14 @@ namespace Fennoto.WebControls.Tests
 			}
 		}
 
+		// Exposes the view state steps that a page runs around a postback.
+		class StatefulList : PagerDataList
+		{
+			public new void TrackViewState() { base.TrackViewState(); }
+			public new object SaveViewState() { return base.SaveViewState(); }
+			public new void LoadViewState(object state) { base.LoadViewState(state); }
+		}
+
 		static PagerDataList NewList(int pageSize, int groupSize)
 		{
 			PagerDataList list = new PagerDataList();
@@ -161,6 +169,15 @@ namespace Fennoto.WebControls.Tests
 			html = Bind(list, 10);
 			Assert.Equal("[1] [2] [3] [4] [5]", Tokens(html));
 			Assert.Equal(2, Regex.Matches(html, "<table").Count);
+
+			// A pager style changed from code after tracking starts is saved with the page's state.
+			StatefulList saved = new StatefulList();
+			saved.TrackViewState();
+			saved.PagerStyle.BackColor = System.Drawing.Color.Yellow;
+			string state = new ObjectStateFormatter().Serialize(saved.SaveViewState());
+			StatefulList loaded = new StatefulList();
+			loaded.LoadViewState(new ObjectStateFormatter().Deserialize(state));
+			Assert.Equal(System.Drawing.Color.Yellow, loaded.PagerStyle.BackColor);
 		}
 	}
 }
