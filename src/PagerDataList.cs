@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Collections;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Fennoto.WebControls;
 
 namespace Fennoto.WebControls
 {
@@ -377,7 +376,7 @@ namespace Fennoto.WebControls
 		/// <summary>
 		/// 数据源 <br/>
 		/// </summary>
-		public new System.Collections.IEnumerable DataSource
+		public new IEnumerable DataSource
 		{
 			set
 			{
