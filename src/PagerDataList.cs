@@ -512,17 +512,17 @@ namespace Fennoto.WebControls
 			{
 				// Throws on any non-numeric argument. Page numbers outside the pages of the last
 				// binding are ignored.
-				int par = Int32.Parse(eventArgument);
-				if(par < 1 || par > PageCount)
+				int pageNumber = Int32.Parse(eventArgument);
+				if(pageNumber < 1 || pageNumber > PageCount)
 				{
 					return;
 				}
 				// Postback arguments are 1-based page numbers, so the stored 0-based index is one
 				// less. Setting it also recomputes CurrentPageButtonGroupIndex, so the number
 				// group shown next follows the chosen page.
-				CurrentPageIndex = par- 1;
+				CurrentPageIndex = pageNumber - 1;
 				//触发页码改变事件
-				OnPageIndexChanged(new DataGridPageChangedEventArgs(null,par- 1));
+				OnPageIndexChanged(new DataGridPageChangedEventArgs(null,pageNumber - 1));
 			}
 
 		}
