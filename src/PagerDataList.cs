@@ -581,10 +581,8 @@ namespace Fennoto.WebControls
 				// First 1-based page number of the current group. With group index 2 and group
 				// size 10, the loop shows 21 to 30, and stops earlier at PageCount.
 				int start = CurrentPageButtonGroupIndex * PageButtonGroupSize+1;
-				int end = this.PageCount;
-				int groupSize = this.PageButtonGroupSize;
 				int currentpage = CurrentPageIndex;
-				for (int i = start, j = 0; i <= end && j < groupSize; i++, j++)
+				for (int i = start, j = 0; i <= PageCount && j < PageButtonGroupSize; i++, j++)
 				{
 					// i is 1-based and currentpage is 0-based, so the current page is written as
 					// plain bold text instead of a link.
